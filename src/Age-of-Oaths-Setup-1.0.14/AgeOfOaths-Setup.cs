@@ -8,7 +8,7 @@ using System.Windows.Forms;
 internal class Setup
 {
     static string[] Names = { "AgeOfOaths-Launcher.ps1", "Boot-AgeOfOaths.ps1", "Install-AgeOfOaths.ps1" };
-    static string[] Hashes = { "b72882d1952ce1e8874e71ee6e5333e316b0c6da958c508924131d1238d98aa3", "8ae77210c2d1bd137d02d612a87b6a6ecbc9ba529a23f2ad696e18f6adc3dbac", "35f2692b4017d43b6d427420b47e5b0c56a58083b5cf9071f4c47286f4b5ed1c" };
+    static string[] Hashes = { "0b91b5492730c48f69b51c294220e447b6d00b7ddc99ef1b4cbfa20d3eed9111", "c0e70c1935031dbcb832a48544ba11b88283cc8eaed8103c6af1a95dc6748c63", "05371dc42ef0eeec364e812e70e6ab89c640b9631b851a46a8a9a5d160aa228c" };
 
     [STAThread]
     static int Main(string[] args)

@@ -1,0 +1,1 @@
+& (Join-Path $PSScriptRoot 'AgeOfOaths-Launcher.ps1')
