@@ -42,9 +42,9 @@ internal class Setup
                     stream.CopyTo(fileStream);
                 }
                 using (SHA256 sha256 = SHA256.Create())
-                using (FileStream file = File.OpenRead(path))
+                using (FileStream fileStream = File.OpenRead(path))
                 {
-                    string hash = BitConverter.ToString(sha256.ComputeHash(file)).Replace("-", "").ToLowerInvariant();
+                    string hash = BitConverter.ToString(sha256.ComputeHash(fileStream)).Replace("-", "").ToLowerInvariant();
                     if (hash != Hashes[index])
                     {
                         throw new Exception("Setup-Datei ist beschädigt.");
