@@ -1,5 +1,4 @@
 #!/usr/bin/env bash
-# Builds the setup, then runs each of its jobs under Mono from stubs/ with the powershell.exe stand-in.
 set -u
 cd "$(dirname "$0")/.."
 dotnet build src/Age-of-Oaths-Setup-1.0.14 -c Release -nologo -v q || exit 1
